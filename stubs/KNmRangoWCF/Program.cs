@@ -55,10 +55,7 @@ namespace KNmRangoWCF
         public void DeserializeRequest(Message message, object[] parameters)
         {
             XmlDictionaryReader reader = message.GetReaderAtBodyContents();
-            bool vacio = reader.IsEmptyElement;
             reader.ReadStartElement(metodo.Name, Ns);
-            if (vacio)
-                return;
             ParameterInfo[] entradas = metodo.GetParameters().Where(p => !p.IsOut).ToArray();
             for (int i = 0; i < entradas.Length; i++)
                 parameters[i] = Serializador(entradas[i].ParameterType, entradas[i].Name).ReadObject(reader);
