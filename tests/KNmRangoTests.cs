@@ -178,6 +178,9 @@ namespace KNmRangoBD.Tests
             object param = "x", owner = null;
             Assert.Equal(new object[] { "x" }, (object[])rango.AS_GetRecords("Empleados", -1, out _, 0, "SELECT", ref param, ref owner));
             servidor.Esperar("ProgramLogin({usuario, clave})");
+
+            servidor.Detener();
+            Assert.Throws<COMException>(() => rango.EjecutarSQL(new object[] { "SELECT 1" }, out _, out _));
         }
     }
 }
