@@ -7,7 +7,7 @@ namespace KNmRangoBD
     [System.Runtime.InteropServices.Guid("84E89CE3-675F-4066-B8DE-B944DB771885")]
     public interface IKNmRango
     {
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string pStServidor, string pStPuerto);
         int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError);
         int Generic(object pDataIN, out object pDataOUT);
         DateTime BuscarFechaServidor();

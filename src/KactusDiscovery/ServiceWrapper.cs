@@ -17,12 +17,12 @@ namespace KactusDiscovery
         /// <summary>
         /// Crea el Channel net.tcp hacia el servicio del contrato
         /// </summary>
-        /// <param name="valueA">Nombre del Servidor de Aplicaciones</param>
-        /// <param name="valueB">Puerto del Servidor de Aplicaciones</param>
-        public ServiceWrapper(string valueA, string valueB)
+        /// <param name="pStServidor">Nombre del Servidor de Aplicaciones</param>
+        /// <param name="pStPuerto">Puerto del Servidor de Aplicaciones</param>
+        public ServiceWrapper(string pStServidor, string pStPuerto)
         {
             NetTcpBinding binding = new NetTcpBinding(SecurityMode.None);
-            EndpointAddress address = new EndpointAddress("net.tcp://" + valueA + ":" + valueB + "/" + typeof(T).Name.Substring(1));
+            EndpointAddress address = new EndpointAddress("net.tcp://" + pStServidor + ":" + pStPuerto + "/" + typeof(T).Name.Substring(1));
 
             ChannelFactory<T> factory = new ChannelFactory<T>(binding, address);
 
