@@ -311,9 +311,7 @@ namespace KNmRangoBD
             {
                 g_data_in = p_data_in;
 
-                object[] pDataIn = ((object[])p_data_in);
-
-                int resp = com.ProgramLogin(pDataIn, out object[] data, out p_txtError);
+                int resp = com.ProgramLogin((object[])p_data_in, out object[] data, out p_txtError);
                 p_data_out = data;
 
                 return resp;
@@ -434,11 +432,9 @@ namespace KNmRangoBD
             {
                 try
                 {
-                    object[] pArrProgram = (object[])pArrPrograma;
+                    com.BuscarPathProgramaArreglo((object[])pArrPrograma, pStParams, pStTipUsua, pStCodUsua, out object[] data);
 
-                    com.BuscarPathProgramaArreglo(pArrProgram, pStParams, pStTipUsua, pStCodUsua, out object[] pDataOut);
-
-                    pDataOUT = pDataOut;
+                    pDataOUT = data;
                 }
                 catch (FaultException ex)
                 {
@@ -465,10 +461,7 @@ namespace KNmRangoBD
             {
                 try
                 {
-                    object[] pData = (object[])pDataIN;
-
-                    int resp = com.GenerarRMT(pData);
-                    return resp;
+                    return com.GenerarRMT((object[])pDataIN);
                 }
                 catch (FaultException ex)
                 {
@@ -495,9 +488,7 @@ namespace KNmRangoBD
             {
                 try
                 {
-                    object[] pData = (object[])pDataIN;
-
-                    com.AsignaEmpresa(pData);
+                    com.AsignaEmpresa((object[])pDataIN);
                 }
                 catch (FaultException ex)
                 {
@@ -523,11 +514,9 @@ namespace KNmRangoBD
             {
                 try
                 {
-                    object[] pData = (object[])pDataIN;
+                    int resp = com.EjecutarSQL((object[])pDataIN, out object[] data, out pStError);
 
-                    int resp = com.EjecutarSQL(pData, out object[] pDataOut, out pStError);
-
-                    pDataOUT = pDataOut;
+                    pDataOUT = data;
                     return resp;
                 }
                 catch (FaultException ex)
@@ -538,22 +527,18 @@ namespace KNmRangoBD
                 {
                     InicializaServer();
 
-                    object[] pData = (object[])pDataIN;
+                    int resp = com.EjecutarSQL((object[])pDataIN, out object[] data, out pStError);
 
-                    int resp = com.EjecutarSQL(pData, out object[] pDataOut, out pStError);
-
-                    pDataOUT = pDataOut;
+                    pDataOUT = data;
                     return resp;
                 }
                 catch (TimeoutException)
                 {
                     InicializaServer();
 
-                    object[] pData = (object[])pDataIN;
+                    int resp = com.EjecutarSQL((object[])pDataIN, out object[] data, out pStError);
 
-                    int resp = com.EjecutarSQL(pData, out object[] pDataOut, out pStError);
-
-                    pDataOUT = pDataOut;
+                    pDataOUT = data;
                     return resp;
                 }
                 catch (Exception ex)
