@@ -72,8 +72,8 @@ namespace KNmRangoBD
 
             object[] pParams;
 
-            if (Params is object[] && !(Params is System.DBNull))
-                pParams = ((object[])Params);
+            if (Params is object[])
+                pParams = (object[])Params;
             else
             {
                 pParams = new object[1];
@@ -117,7 +117,7 @@ namespace KNmRangoBD
             object[] pData;
 
             if (!(Data is System.DBNull))
-                pData = ((object[])Data);
+                pData = (object[])Data;
             else
             {
                 pData = new object[1];
